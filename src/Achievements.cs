@@ -1,0 +1,23 @@
+public enum Achievements								///! SERIALIZE
+{
+	Small_Beginnings,
+	Educated,
+	Play_100_Games,
+	Play_1000_Games,
+	Swim_10k,
+	Fly_10k,
+	Float_10k,
+	Pro,
+	Master,
+	Six_Figures,
+	Space_Pop,
+	Max_Powerup,
+	Max_All_Powerups,
+	Suit_Up,
+	Hat_Trick,
+	Wardrobe,
+	Turtles,
+	Squids,
+	Level_10,
+	Rocket,
+}

@@ -1,0 +1,5 @@
+public enum ActorVisibilityBehaviour
+{
+	AddRemoveFromLayer,
+	SetInVisible,
+}

@@ -1,0 +1,5 @@
+public enum BankPositions
+{
+	Upper_Right,
+	Lower_Right,
+}

@@ -1,0 +1,7 @@
+public enum ChallengeMarkerStates
+{
+	Idle_Empty,
+	Filling,
+	Bump,
+	Idle_Full,
+}

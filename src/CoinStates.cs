@@ -1,0 +1,6 @@
+public enum CoinStates
+{
+	CoinState_Normal,
+	CoinState_Attracting,
+	CoinState_Collecting,
+}

@@ -1,0 +1,7 @@
+public enum CrabStates
+{
+	Idle,
+	Blowing,
+	Waiting,
+	Delay,
+}

@@ -1,0 +1,4 @@
+public class DailyChallengeBottleData {
+    public int idx;
+    public float distance;
+}

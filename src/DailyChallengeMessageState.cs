@@ -1,0 +1,7 @@
+public enum DailyChallengeMessageState
+{
+	Idle,
+	Opening,
+	Open,
+	Closing,
+}

@@ -1,0 +1,7 @@
+public enum DailyChallengeRemoteTimeState
+{
+	Idle,
+	Loading,
+	Succes,
+	Error,
+}

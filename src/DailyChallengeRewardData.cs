@@ -1,0 +1,4 @@
+public class DailyChallengeRewardData {
+	public DailyRewardTypes type;
+	public System.DateTime date;
+}

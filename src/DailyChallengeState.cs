@@ -1,0 +1,6 @@
+public enum DailyChallengeState
+{
+	Idle,
+	Challenge_Active,
+	Challenge_Done,
+}

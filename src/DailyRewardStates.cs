@@ -1,0 +1,9 @@
+public enum DailyRewardStates
+{
+	Idle,
+	Appearing,
+	Waiting,
+	Shaking,
+	Popping,
+	Reward,
+}

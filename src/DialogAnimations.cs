@@ -1,0 +1,11 @@
+public enum DialogAnimations
+{
+	None,
+	Instant,
+	SlideLeft,
+	SlideRight,
+	SlideUp,
+	SlideDown,
+	GrowShrink,
+	GrowShrinkAlpha
+}

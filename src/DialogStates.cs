@@ -1,0 +1,6 @@
+public enum DialogStates
+{
+	Opening,
+	Idle,
+	Closing
+}

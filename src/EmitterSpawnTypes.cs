@@ -1,0 +1,5 @@
+public enum EmitterSpawnTypes
+{
+	Point,
+	Circle
+}

@@ -1,0 +1,7 @@
+public enum FLabelAlignment
+{
+	Center,
+	Left,
+	Right,
+	Custom
+}

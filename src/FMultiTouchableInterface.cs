@@ -1,0 +1,4 @@
+public interface FMultiTouchableInterface
+{
+	void HandleMultiTouch(FTouch[] touches);
+}

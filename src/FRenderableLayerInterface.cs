@@ -1,0 +1,4 @@
+public interface FRenderableLayerInterface
+{
+	void Update(int depth);
+}

@@ -1,0 +1,5 @@
+public enum FSpacerType
+{
+	Horizontal,
+	Vertical
+}

@@ -1,0 +1,6 @@
+public enum FieldStates
+{
+	Playing,
+	Paused,
+	Game_Over
+}

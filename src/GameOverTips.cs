@@ -1,0 +1,5 @@
+public enum GameOverTips
+{
+	Remove_Ads,
+	Double_Clams,
+}

@@ -1,0 +1,6 @@
+///! GENERATE_INJECTION_CODE
+public interface IChallengeStrategy
+{
+	void StartChallenge(Challenge challenge);
+	void UpdateChallenge(Challenge challenge);
+}

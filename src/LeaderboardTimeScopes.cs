@@ -1,0 +1,6 @@
+public enum LeaderboardTimeScopes
+{
+	Daily,
+	Weekly,
+	AllTime,
+}

@@ -1,0 +1,4 @@
+public enum Leaderboards							///! SERIALIZE
+{
+	Best_Distance,
+}

@@ -1,0 +1,11 @@
+public enum LevelMarkerStates
+{
+	Collecting,
+	Delay,
+	Shake,
+	MoveToCenter,
+	Bump,
+	ShowReward,
+	Wait,
+	MoveToBottom,
+}

@@ -1,0 +1,5 @@
+public enum LevelRewardTypes
+{
+	Coins,
+	Boost
+}

@@ -1,0 +1,5 @@
+public enum LoadingPageTypes
+{
+	Startup,
+	Reload
+}

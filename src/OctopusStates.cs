@@ -1,0 +1,5 @@
+public enum OctopusStates
+{
+	Up,
+	Down
+}

@@ -1,0 +1,11 @@
+public enum PageTypes							///! SERIALIZE
+{
+	None,
+	LoadingPage,
+	TitlePage,
+	SettingsPage,
+	ShopPage,
+	GamePage,
+	GameOverPage,
+	PageTest,
+}

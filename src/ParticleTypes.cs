@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum ParticleTypes
+{
+	Gravity,
+	Linear,
+	Radial
+}

@@ -1,0 +1,5 @@
+public enum PowerUpStates
+{
+	Normal,
+	Collecting,
+}

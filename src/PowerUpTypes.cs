@@ -1,0 +1,8 @@
+public enum PowerUpTypes
+{
+	Boost,
+	Magnet,
+	Shield,
+	Coins,
+	Pearl
+}

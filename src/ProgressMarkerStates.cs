@@ -1,0 +1,7 @@
+public enum ProgressMarkerStates
+{
+	Normal,
+	MoveToCenter,
+	Show,
+	Disappearing,
+}

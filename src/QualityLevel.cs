@@ -1,0 +1,6 @@
+public enum QualityLevel							///! SERIALIZE
+{
+	Low,
+	Medium,
+	High
+}

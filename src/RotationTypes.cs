@@ -1,0 +1,5 @@
+public	enum 	RotationTypes							///! SERIALIZE
+{
+	StartEnd,
+	PerSecond,
+}

@@ -1,0 +1,9 @@
+public enum ScoreLoadStates
+{
+	None,
+	LocalScore,
+	GlobalScores,
+	FriendsScores,
+	Done,
+	Error,
+}

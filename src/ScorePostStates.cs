@@ -1,0 +1,7 @@
+public enum ScorePostStates
+{
+	None,
+	Posting,
+	Done,
+	Error
+}

@@ -1,0 +1,8 @@
+public enum SocialManagerStates
+{
+	Idle,
+	Delay,
+	Waiting_For_Screenshot,
+	Posting,
+	Done
+}

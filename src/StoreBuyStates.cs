@@ -1,0 +1,8 @@
+public enum StoreBuyStates
+{
+	None,
+	Buying,
+	Done,
+	Cancel,
+	Error
+}

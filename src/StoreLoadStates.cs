@@ -1,0 +1,7 @@
+public enum StoreLoadStates
+{
+	None,
+	Loading,
+	Done,
+	Error
+}

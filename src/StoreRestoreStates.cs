@@ -1,0 +1,7 @@
+public enum StoreRestoreStates
+{
+	None,
+	Restoring,
+	Done,
+	Error
+}

@@ -1,0 +1,6 @@
+public enum SubPageShopTypes
+{
+	Powerups,
+	Fish,
+	Challenges
+}

@@ -1,0 +1,6 @@
+public enum SwordfishStates
+{
+	Warning,
+	Normal,
+	Touched
+}

@@ -1,0 +1,6 @@
+public enum TrailStates
+{
+	TrailState_Normal,
+	TrailState_Removing,
+	TrailState_Obsolete,
+}

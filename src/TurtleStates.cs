@@ -1,0 +1,6 @@
+public enum TurtleStates
+{
+	Normal,
+	Shaking,
+	Dropping,
+}
