@@ -1,5 +1,0 @@
-public enum PowerUpStates
-{
-	Normal,
-	Collecting,
-}

@@ -1,8 +1,0 @@
-public enum PowerUpTypes
-{
-	Boost,
-	Magnet,
-	Shield,
-	Coins,
-	Pearl
-}
