@@ -1,0 +1,53 @@
+// Stands in for Futile (the 2D framework the game is written on): the atlases and fonts. Their files are not
+// here, so loading only keeps track of the names, and every element is a blank 64 x 64 points with the asked name.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class FAtlasManager
+{
+	public const float ELEMENT_SIZE = 64;
+
+	List<string> _atlasPaths = new List<string>();
+	List<string> _fontNames = new List<string>();
+
+	public void LoadAtlas(string atlasPath)
+	{
+		if (!_atlasPaths.Contains(atlasPath)) _atlasPaths.Add(atlasPath);
+	}
+
+	public void UnloadAtlas(string atlasPath)
+	{
+		_atlasPaths.Remove(atlasPath);
+	}
+
+	public void LoadFont(string name, string elementName, string configPath, float offsetX, float offsetY)
+	{
+		if (!_fontNames.Contains(name)) _fontNames.Add(name);
+	}
+
+	public void UnloadFont(string name)
+	{
+		_fontNames.Remove(name);
+	}
+
+	public FAtlasElement GetElementWithName(string elementName)
+	{
+		FAtlasElement element = new FAtlasElement();
+		element.name = elementName;
+		element.sourceSize = new Vector2(ELEMENT_SIZE, ELEMENT_SIZE);
+		element.sourceRect = new Rect(0, 0, ELEMENT_SIZE, ELEMENT_SIZE);
+		return element;
+	}
+}
+
+// A picture in an atlas: its size in points, and where it lies in the texture (render-only)
+public class FAtlasElement
+{
+	public string name;
+	public Rect sourceRect;
+	public Vector2 sourceSize;
+	public Vector2 uvTopLeft = new Vector2(0, 1);
+	public Vector2 uvTopRight = new Vector2(1, 1);
+	public Vector2 uvBottomRight = new Vector2(1, 0);
+	public Vector2 uvBottomLeft = new Vector2(0, 0);
+}
