@@ -1,0 +1,13 @@
+/// <summary>
+/// The game's spacer for its panels: an FSpacer with a margin all around
+/// </summary>
+public class FishSpacer : FSpacer
+{
+	public FishSpacer(FSpacerType type, bool unused) : base(type, unused)
+	{
+		marginLeft = Defines.GUI_SPACING;
+		marginRight = Defines.GUI_SPACING;
+		marginTop = Defines.GUI_SPACING;
+		marginBottom = Defines.GUI_SPACING;
+	}
+}
