@@ -1,6 +1,6 @@
 public enum TrailStates
 {
-	TrailState_Normal,
+	TrailState_Default,
 	TrailState_Removing,
 	TrailState_Obsolete,
 }
