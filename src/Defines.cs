@@ -3,6 +3,7 @@ using UnityEngine;
 public class Defines {
     public const float GAME_ID = 12;
     public static bool FREEMIUM = true;
+    public static bool MYTHICAL_MODE = false;
     public static int DAILY_CHALLENGE_START_LEVEL = 3;
 
     #region VARIABLES FROM ADVERTISEMENT
