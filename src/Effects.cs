@@ -9,6 +9,21 @@ public static class Effects
 	private const float BURST_DURATION = 0.01f;
 	private const float BURST_RATE = 10000f;
 
+	// The pages' buttons: a big one with its text in the buttons' font and colour, a small one in the headers' colour
+	public static FButton CreateBigButton(string element, string text)
+	{
+		FButton button = new FButtonScale(element, 10);
+		button.AddLabel("Font", text, Defines.BUTTON_TEXT_COLOR);
+		return button;
+	}
+
+	public static FButton CreateSmallButton(string element, string text)
+	{
+		FButton button = new FButtonScale(element, 10);
+		button.AddLabel("Font_Small", text, Defines.HEADER_TEXT_COLOR);
+		return button;
+	}
+
 	// A punch: the word pops up in front, turned a little, and fades; a burst of the colour goes off behind it
 	public static void CreateHit(ParticleSystems particleSystem, FContainer front, FContainer back, Vector2 pos, Color color, string word)
 	{
