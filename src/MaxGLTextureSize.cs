@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MaxGLTextureSize
+{
+	public static int Get()
+	{
+		return SystemInfo.maxTextureSize;
+	}
+}
