@@ -1,0 +1,7 @@
+public class FishHat
+{
+	public string name;
+	public string element;
+	public string shopElement;
+	public int price;
+}
