@@ -221,7 +221,7 @@ public class FishMain : MonoBehaviour
 		switch (pageType)
 		{
 		case PageTypes.LoadingPage:
-			if (_currentPageType == PageTypes.LoadingPage)
+			if (_currentPageType == PageTypes.None)
 			{
 				page = new LoadingPage(LoadingPageTypes.Startup, PageTypes.TitlePage);
 			}

@@ -1145,7 +1145,7 @@ public class PageGame : Page {
             }
 
             uint prevScoreDistance = _scoreDistance;
-            if (_field.state == Field.FieldStates.Normal && _stateMachine.state != GameStates.Done) {                
+            if (_field.state == FieldStates.Playing && _stateMachine.state != GameStates.Done) {                
                 _scoreDistance = (uint) (_field.offsetX / Defines.METER);
             }
             if (_scoreDistance != prevScoreDistance) {
