@@ -1,0 +1,13 @@
+/// <summary>
+/// The game's pause menu: resume (data "resume") or quit to the title page (data "quit")
+/// </summary>
+public class DialogPause : Dialog
+{
+	public DialogPause() : base(TextManager.GetInstance().GetText("PAUSE_HEADER"), string.Empty)
+	{
+		_cancelData = "resume";
+
+		AddButton(Effects.CreateSmallButton("Button_Green_Small", TextManager.GetInstance().GetText("PAUSE_RESUME")), "resume");
+		AddButton(Effects.CreateSmallButton("Button_Red_Small", TextManager.GetInstance().GetText("PAUSE_QUIT")), "quit");
+	}
+}
