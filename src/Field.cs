@@ -1817,7 +1817,7 @@ public class Field : FContainer, FSingleTouchableInterface {
 					{
 						_octopusVisible = true;
 					}
-					if(o.state == OctopusStates.Furling && o.stateProgress < 0.8f && NMRandom.Int(100) < 25)
+					if(o.state == OctopusStates.Up && o.stateProgress < 0.8f && NMRandom.Int(100) < 25)
 					{
 						AddSmallBubble(o.fieldX + NMRandom.Range(-15f,15f),o.fieldY + NMRandom.Range(-10f,10f),0,-100);
 					}
@@ -1837,7 +1837,7 @@ public class Field : FContainer, FSingleTouchableInterface {
 					{
 						_swordfishVisible = true;
 					}
-					if(s.state != SwordfishStates.Hidden && NMRandom.Int(100) < 25)
+					if(s.state != SwordfishStates.Warning && NMRandom.Int(100) < 25)
 					{
 						AddSmallBubble(s.fieldX,s.fieldY,100,0);
 					}

@@ -437,7 +437,7 @@ public class LevelMarker : FContainer
 			
 			if(_stateProgress > 0.666f)
 			{
-				float bubbleAlpha = Mathf.Max(1 - _stateProgress * 3, 0);
+				bubbleAlpha = Mathf.Max(1 - _stateProgress * 3, 0);
 				_progressFull.alpha = bubbleAlpha;
 				_progressEmpty.alpha = bubbleAlpha;
 			}
