@@ -1,11 +1,12 @@
 // Stands in for Futile (the 2D framework the game is written on): the atlases and fonts. Their files are not
-// here, so loading only keeps track of the names, and every element is a blank 64 x 64 points with the asked name.
+// here, so loading only keeps track of the names, and every element is a blank ELEMENT_WIDTH x ELEMENT_HEIGHT points with the asked name.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class FAtlasManager
 {
-	public const float ELEMENT_SIZE = 64;
+	public const float ELEMENT_WIDTH = 128;
+	public const float ELEMENT_HEIGHT = 64;
 
 	List<string> _atlasPaths = new List<string>();
 	List<string> _fontNames = new List<string>();
@@ -34,8 +35,8 @@ public class FAtlasManager
 	{
 		FAtlasElement element = new FAtlasElement();
 		element.name = elementName;
-		element.sourceSize = new Vector2(ELEMENT_SIZE, ELEMENT_SIZE);
-		element.sourceRect = new Rect(0, 0, ELEMENT_SIZE, ELEMENT_SIZE);
+		element.sourceSize = new Vector2(ELEMENT_WIDTH, ELEMENT_HEIGHT);
+		element.sourceRect = new Rect(0, 0, ELEMENT_WIDTH, ELEMENT_HEIGHT);
 		return element;
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class FLabel : FNode
 {
-	public const float CHAR_WIDTH = 10;
+	public const float CHAR_WIDTH = 6;
 	public const float LINE_HEIGHT = 20;
 
 	protected string _fontName;

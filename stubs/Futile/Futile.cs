@@ -79,7 +79,7 @@ public class Futile : MonoBehaviour
 		foreach (FNode node in _updateNodes.ToArray()) node.RunUpdate();
 	}
 
-	// What is visible on the stages, a line each, from the top of the screen down, then left to right, at
+	// What is visible on the stages (not hidden, not transparent, not scaled to nothing), a line each, from the top of the screen down, then left to right, at
 	// whole points from the screen's centre: e.g. label "DISTANCE 12m" at (-250, 140), button "PLAY" at
 	// (0, -120), sprite Fish_Body at (10, -40). A button shows its label's text (or its picture's name).
 	public static string DescribeScreen()
@@ -93,7 +93,7 @@ public class Futile : MonoBehaviour
 
 	static void Describe(FNode node, List<KeyValuePair<Vector2, string>> items)
 	{
-		if (!node.isVisible || node.alpha <= 0) return;
+		if (!node.isVisible || node.alpha <= 0 || node.scaleX == 0 || node.scaleY == 0) return;
 
 		FButton button = node as FButton;
 		FSliceButton sliceButton = node as FSliceButton;
@@ -104,11 +104,13 @@ public class Futile : MonoBehaviour
 
 		string what = null;
 		if (buttonSprite != null) what = "button " + (buttonLabel != null ? "\"" + buttonLabel.text + "\"" : buttonSprite.element.name);
-		else if (label != null && !string.IsNullOrEmpty(label.text)) what = "label \"" + label.text + "\"";
+		else if (label != null && !string.IsNullOrWhiteSpace(label.text)) what = "label \"" + label.text + "\"";
 		else if (sprite != null) what = "sprite " + sprite.element.name;
 
 		Vector2 position = node.LocalToGlobal(Vector2.zero);
-		if (what != null && Mathf.Abs(position.x) <= screen.halfWidth && Mathf.Abs(position.y) <= screen.halfHeight)
+		// The same text again within a few points (a label's shadow) reads as one
+		bool repeated = items.Exists(item => item.Value == what && Mathf.Abs(item.Key.x - position.x) <= 4 && Mathf.Abs(item.Key.y - position.y) <= 4);
+		if (what != null && !repeated && Mathf.Abs(position.x) <= screen.halfWidth && Mathf.Abs(position.y) <= screen.halfHeight)
 		{
 			items.Add(new KeyValuePair<Vector2, string>(new Vector2((float)Math.Round(position.x), (float)Math.Round(position.y)), what));
 		}
