@@ -39,6 +39,7 @@ public class ScoresAndAchievementsManager
 
 	public void Start()
 	{
+		Settings.instance.Load();	// FishMain starts the services before the loading page loads the settings
 		if (!Settings.instance.disablePlayServices) PlayGameServices.authenticate();
 	}
 
