@@ -79,10 +79,11 @@ public class FNode
 		if (_isOnStage) Futile.instance.AddUpdateNode(this);
 	}
 
+	// (LevelMarker calls it from its finalizer, which may run after a test has dropped the scene and Futile with it)
 	public void RemoveListenForUpdate()
 	{
 		_updateDelegate = null;
-		if (_isOnStage) Futile.instance.RemoveUpdateNode(this);
+		if (_isOnStage && Futile.instance != null) Futile.instance.RemoveUpdateNode(this);
 	}
 
 	internal void RunUpdate()
