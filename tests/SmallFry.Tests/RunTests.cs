@@ -328,4 +328,20 @@ public class RunTests
 		Game.Wait(2);
 		Assert.True(Game.Shows("Play again"));
 	}
+
+	[Fact]
+	public void EatenByTheSharkWithoutPearlsTheEscapeOpensTheBank()
+	{
+		Field field = StartRun();
+		Stats.instance.pearlsTotal = 1;
+
+		GetEaten(field);
+		Game.Tap("Escape");
+		Assert.True(Game.Shows("Not enough pearls to escape."));
+		// Back closes the bank; the escape's time runs out and the run ends
+		Game.Back();
+		Assert.False(Game.Shows("Not enough pearls to escape."));
+		Assert.True(WaitUntil(() => Game.page == PageTypes.GameOverPage, 10));
+		Assert.Equal(0u, Stats.instance.escapesUsedGame);
+	}
 }
