@@ -126,7 +126,7 @@ public class FlowTests
 	public void TheTutorialShowsOneStepARunUntilItIsDone()
 	{
 		Game.Start();
-		string[] steps = { "Touch and hold to dive.", "In the air, touch to dive", "Floating on the surface?", "The shark is coming!" };
+		string[] steps = { "Touch and hold to dive.", "In the air, touch to dive", "Floating in a", "The shark is coming!" };
 		for (int step = 0; step < 4; step++)
 		{
 			Game.Tap("Play");
