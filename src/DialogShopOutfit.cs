@@ -16,7 +16,7 @@ public class DialogShopOutfit : Dialog
 
 		for (int i = 0; i < _names.Length; i++)
 		{
-			if (ShopData.instance.ownsFishItem(_names[i])) _names[i] = null;
+			if (ShopData.instance.ownsFishItem(_names[i]) || prices[i] == 0) _names[i] = null;
 			else _price += prices[i];
 		}
 

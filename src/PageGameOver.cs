@@ -102,6 +102,9 @@ public class PageGameOver : Page
 	{
 		StopListening();
 
+		// The stars that have not flown yet count all the same
+		for (int i = 0; i < _starSources.Count; i++) CollectStar();
+
 		Futile.atlasManager.UnloadAtlas("Atlases/Page_Game_Over");
 
 		base.Destroy();
@@ -198,6 +201,11 @@ public class PageGameOver : Page
 		_starFlying = false;
 
 		_levelMarker.AddStar();
+		CollectStar();
+	}
+
+	private void CollectStar()
+	{
 		Stats.instance.starsCollected++;
 
 		int level = Stats.instance.level;

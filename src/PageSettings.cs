@@ -309,6 +309,7 @@ public class PageSettings : Page, FSingleTouchableInterface
 			{
 				ScoresAndAchievementsManager.instance.SignOut();
 				Settings.instance.disablePlayServices = true;
+				authenticationFailedEvent(null);
 			}
 			else
 			{

@@ -335,18 +335,21 @@ public class FlowTests
 		StartTutorialDone();
 		Stats.instance.starsCollected = 2;
 		OneClamShortOfTheFirstChallenge();
+		Challenges.instance.GetActiveChallenge(0).difficulty = 2;	// its second star comes after the level up
 		PlayUntilCaught();
 		Assert.True(Game.Shows("Clam Collector"));
-		Game.Wait(5);
+		Game.Wait(4);
 		Assert.True(Game.Shows("Level up!") && Game.Shows("New boost: Extra Clams"));
-		Game.Wait(5);
 		Assert.Equal(1, Stats.instance.level);
 		Assert.Equal(0, Stats.instance.starsCollected);
 		Assert.Equal(new[] { "extra_coins" }, Stats.instance.newBoost);
 
-		Game.Tap("Play again");
+		Game.Tap("Play again");	// before the second star has flown
 		Assert.Contains("sprite New_Marker", Game.Screen());
 		Assert.Empty(Stats.instance.newBoost);
+		Game.Restart();
+		Assert.Equal(1, Stats.instance.level);
+		Assert.Equal(1, Stats.instance.starsCollected);
 	}
 
 	[Fact]

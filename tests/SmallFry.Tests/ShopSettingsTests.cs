@@ -96,7 +96,7 @@ public class ShopSettingsTests
 		Game.Tap("Buy");
 		Assert.True(Game.Shows("Buy this outfit for 1,000"));
 		Game.Tap("Buy");
-		Assert.Contains("Cap", ShopData.instance.fishItemsOwned);
+		Assert.Equal(new[] { "Cap" }, ShopData.instance.fishItemsOwned);
 		Assert.Equal("Cap", Settings.instance.fishHat);
 		Assert.Equal(500u, Stats.instance.coinsBalance);
 		Assert.False(Game.Shows("1,000") || Game.Shows("Buy"));
@@ -274,6 +274,8 @@ public class ShopSettingsTests
 		Game.Tap("Sign out");
 		Assert.False(PlayGameServices.isSignedIn());
 		Assert.True(Settings.instance.disablePlayServices);
+		Assert.True(Game.Shows("Sign in"));
+		Assert.False(Game.Shows("Sign out"));
 
 		Game.Restart();
 		Assert.False(PlayGameServices.isSignedIn());
