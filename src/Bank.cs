@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The clam and pearl balances in a corner of the screen (on stageBank), shown and hidden by the pages, and the
-/// bank's dialog, which sells the store's products: a press closes it and buys the product through StoreManager.
-/// </summary>
+// The clam and pearl balances on screen, and the bank's dialog that sells the store's products
 public class Bank : FContainer
 {
 	private static Bank _instance;

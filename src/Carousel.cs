@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A row of elements with the selected one in the middle; Next and Prev slide the row (wrapping around).
-/// SelectionChangeStarted fires at once, SelectionChanged when the row has landed.
-/// </summary>
+// A row of elements with the selected one in the middle; Next and Prev slide it, wrapping around
 public class Carousel : FContainer
 {
 	public delegate void CarouselEventHandler(Carousel carousel);

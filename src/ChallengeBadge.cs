@@ -1,10 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A challenge's badge: its icon in a ring that fills with the progress, a tick once it is completed, and its
-/// stars (AddStars, one per difficulty). In the game it begins at the challenge's progress and Update follows it;
-/// when the challenge completes there, the badge bumps (once: messageDone). Elsewhere ChallengeMarker fills it.
-/// </summary>
+// A challenge's icon in a ring that fills with its progress, and its stars
 public class ChallengeBadge : FSpacer
 {
 	private Challenge _challenge;

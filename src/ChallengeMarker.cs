@@ -1,10 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A challenge on a panel: its badge, title and description (with the progress until it is completed).
-/// Idle_Empty shows no progress, Idle_Full the challenge's progress; Filling fills the badge up to it, then
-/// Bump bumps the badge and goes to Idle_Full.
-/// </summary>
+// A challenge on a panel: its badge, title and description
 public class ChallengeMarker : FSpacer
 {
 	private const float TEXT_WIDTH = 200;

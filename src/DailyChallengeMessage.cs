@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The in-game banner of the daily challenge: a slot for each of the day's bottles, full for those found
-/// (DailyChallenge.bottlesFound). It slides in from the top after its delay, stays for its duration (and while a
-/// collected bottle flies into its slot), slides out, removes itself and fires Closed.
-/// </summary>
+// The daily challenge's in-game banner: a slot for each of the day's bottles
 public class DailyChallengeMessage : FContainer
 {
 	public delegate void DailyChallengeMessageEventHandler();

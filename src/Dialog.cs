@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A modal panel: it darkens the screen and takes every touch that its own buttons do not take, until it has closed.
-/// A button press closes it and hands back the button's data (lastPressedButtonData); Close() from code hands back
-/// the cancel value. DialogClosed fires once, when it has closed; the owner then removes it.
-/// </summary>
 public class Dialog : FContainer, FSingleTouchableInterface
 {
 	public delegate void DialogEventHandler(Dialog dialog);

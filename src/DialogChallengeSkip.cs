@@ -1,9 +1,6 @@
 using System;
 
-/// <summary>
-/// Asks whether to skip an active challenge for its price in pearls (difficulty x CHALLENGE_SKIP_PRICE): "YES" or
-/// "NO". The caller pays and clears the challenge.
-/// </summary>
+// Asks whether to skip a challenge for pearls; the caller pays and clears it
 public class DialogChallengeSkip : Dialog
 {
 	private int _challengeIdx;

@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 
-/// <summary>
-/// A button for each language that has a text file (Resources/Texts/<language>.txt); the data is the language's
-/// name. Closed from code, it hands back the language in use.
-/// </summary>
+// A button for each language with a text in Resources/Texts; the data is its name
 public class DialogLanguage : Dialog
 {
 	public DialogLanguage() : base(TextManager.GetInstance().GetText("SETTINGS_LANGUAGE"), string.Empty)

@@ -1,6 +1,3 @@
-/// <summary>
-/// A message with an OK button (data "Ok")
-/// </summary>
 public class DialogOk : Dialog
 {
 	public DialogOk(string header, string text) : base(header, text)

@@ -1,6 +1,3 @@
-/// <summary>
-/// The game's pause menu: resume (data "resume") or quit to the title page (data "quit")
-/// </summary>
 public class DialogPause : Dialog
 {
 	public DialogPause() : base(TextManager.GetInstance().GetText("PAUSE_HEADER"), string.Empty)

@@ -1,9 +1,6 @@
 using System;
 
-/// <summary>
-/// Buys the next upgrade of a power-up with clams: its level goes up, the clams go down, and both are saved.
-/// With too few clams the Bank opens instead. A power-up at its last level only shows an OK button.
-/// </summary>
+// The next upgrade of a power-up, for clams
 public class DialogShopItem : Dialog
 {
 	private ShopItem _item;
@@ -30,14 +27,20 @@ public class DialogShopItem : Dialog
 		ShopItem item = ShopData.instance.GetShopItem(shopItemId);
 		if (item.ownCount >= item.availableCount) return TextManager.GetInstance().GetText("SHOP_ITEM_MAXED");
 
-		return String.Format(TextManager.GetInstance().GetText("SHOP_ITEM_UPGRADE"), item.ownCount + 1, item.availableCount, item.upgradePrice.ToString("#,##0"));
+		return String.Format(TextManager.GetInstance().GetText("SHOP_ITEM_UPGRADE"), item.ownCount + 1, item.availableCount, GetPrice(item).ToString("#,##0"));
+	}
+
+	// Clams for the next upgrade
+	private static int GetPrice(ShopItem item)
+	{
+		return 1000 * (item.ownCount + 1);
 	}
 
 	protected override void HandleClosing()
 	{
 		if (!_lastPressedButtonData.Equals("Buy")) return;
 
-		uint price = (uint)_item.upgradePrice;
+		uint price = (uint)GetPrice(_item);
 		if (Stats.instance.coinsBalance >= price)
 		{
 			_item.ownCount++;

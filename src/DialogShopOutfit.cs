@@ -1,9 +1,6 @@
 using System;
 
-/// <summary>
-/// Buys the parts of an outfit (theme, item, hat) that are not owned yet: they become owned
-/// (ShopData.fishItemsOwned), the clams go down by their prices, and both are saved.
-/// </summary>
+// Buys the parts of an outfit that are not owned yet and have a price
 public class DialogShopOutfit : Dialog
 {
 	private string[] _names;

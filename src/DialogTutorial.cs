@@ -1,8 +1,4 @@
-/// <summary>
-/// A page of the tutorial: its picture (atlases Tutorial and Tutorial2, which the callers load) and its text.
-/// Steps 0 to 3 are shown in the game, one each time; closing one moves Stats.currentTutorialStep on, and once it
-/// reaches 4 the tutorial is done. Step 4 is the help from the settings, step 5 the first hyperspace.
-/// </summary>
+// Steps 0 to 3 are shown in the game, 4 is the help from the settings, 5 the first hyperspace
 public class DialogTutorial : Dialog
 {
 	private int _step;

@@ -1,6 +1,3 @@
-/// <summary>
-/// A question with a yes button (data "Yes") and a no button (data "No"), labelled by the caller
-/// </summary>
 public class DialogYesNo : Dialog
 {
 	public DialogYesNo(string header, string text, string yesText, string noText) : base(header, text)

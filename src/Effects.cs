@@ -1,8 +1,6 @@
 using UnityEngine;
 
-// The game's little effects. The InitEmitter methods set up an emitter that ParticleSystems.AddParticleEmitter
-// has just made (its element and layer set) at pos, in its owner's units; they leave the shader alone, which
-// callers set themselves. Sizes follow the particle's element.
+// The InitEmitter methods set up an emitter just made by ParticleSystems.AddParticleEmitter
 public static class Effects
 {
 	// A burst's particles all leave in its first frame

@@ -1,6 +1,4 @@
-/// <summary>
-/// A button that grows a little while it is pressed, instead of showing another picture
-/// </summary>
+// Grows a little while pressed, instead of showing another picture
 public class FButtonScale : FButton
 {
 	private const float PRESSED_SCALE = 1.1f;

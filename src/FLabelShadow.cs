@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A label over a darker copy of itself, a little offset: its shadow
-/// </summary>
 public class FLabelShadow : FContainer
 {
 	private FLabel _shadow;

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A text broken into centred lines, word by word, so that no line is wider than the given width
-/// </summary>
+// A text broken into centred lines, none wider than the given width
 public class FLabelWrap : FContainer
 {
 	private string _fontName;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Lays its children out in a row (Horizontal: left to right) or a column (Vertical: top to bottom), in the order
-/// they were added, centred on its origin; only the position along that axis is set. Static children are never moved.
-/// </summary>
+// Lays its children out in a row or a column, centred on its origin; static ones stay put
 public class FSpacer : FContainer
 {
 	protected FSpacerType _type;

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A sprite tiled over a given size and coloured from colorTop down to colorBottom: an Ocean without the
-/// narrower far edge. width and height are the whole size, scale included.
-/// </summary>
+// A sprite tiled over a size and coloured from colorTop down to colorBottom
 public class FilledSprite : Ocean
 {
 	public string name;

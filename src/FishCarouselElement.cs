@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// An outfit in the shop's carousels: its picture, and a price tag (clam and price) while it is not owned
-/// </summary>
+// An outfit in the shop's carousels, with a price tag while it is not owned
 public class FishCarouselElement : CarouselElement
 {
 	private FSpacer _priceTag;

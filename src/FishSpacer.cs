@@ -1,6 +1,3 @@
-/// <summary>
-/// The game's spacer for its panels: an FSpacer with a margin all around
-/// </summary>
 public class FishSpacer : FSpacer
 {
 	public FishSpacer(FSpacerType type, bool unused) : base(type, unused)

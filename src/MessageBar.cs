@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Messages (a header, a text and a badge) that slide in at the top of the screen one after another, each for its
-/// duration. LoadingPage puts it on stageMessageBar; FishMain updates it.
-/// </summary>
+// Messages that slide in at the top of the screen one after another
 public class MessageBar : FContainer
 {
 	private static MessageBar _instance;

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A "new" tag that pulses; its owner calls Update every frame
-/// </summary>
+// A "new" tag that pulses; its owner calls Update every frame
 public class NewMarker : FContainer
 {
 	private FSprite _tag;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// After a run: the three challenges first, each completed one's stars flying to the level gauge (a full gauge
-/// levels up and pays its reward), then the results on sub-pages that slide in one after another
-/// </summary>
+// After a run: the challenges' stars fly to the level gauge, then the results slide in
 public class PageGameOver : Page
 {
 	private const float STAR_FLIGHT_TIME = 0.5f;

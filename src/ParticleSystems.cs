@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The particle emitters of one owner (the field, the fish, a creature, the level marker). An emitter is set up
-// by one of the Effects, emits into its layer for its duration (or until it is killed, when the duration is
-// not above 0), and its particles live out their lifespan. Positions are in the owner's units: a particle is
-// drawn at its position less the offsets given to Update.
+// The particle emitters of one owner; positions are in the owner's units
 public class ParticleSystems
 {
 	private int _maxParticles;

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A power-up in the shop: its icon, name and level (the upgrades bought, read from ShopData each frame, so a
-/// purchase shows at once). A tap fires SignalRelease.
-/// </summary>
+// A power-up in the shop: its icon, name and level (the upgrades bought)
 public class PowerUpBadge : FishSpacer
 {
 	public delegate void PowerUpBadgeEventHandler(PowerUpBadge badge);

@@ -1,11 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-/// The distance bar at the bottom of the game screen. The fish sits in its middle and each half stands for a
-/// section. Markers ahead ride towards the fish; when what they stand for comes into view they slide to the fish,
-/// show their text for a moment and fade out. The shark's marker follows the shark behind the fish.
-/// </summary>
+// The distance bar at the bottom of the game screen, the fish in its middle
 public class Progress : FContainer
 {
 	private FSprite _bar;
@@ -73,9 +69,7 @@ public class Progress : FContainer
 	}
 }
 
-/// <summary>
-/// A marker on the Progress bar: an icon for its type and a text that shows once the fish has reached it
-/// </summary>
+// A marker on the Progress bar: an icon, and a text shown once the fish reaches it
 public class ProgressMarker : FContainer
 {
 	private const float MOVE_SPEED = 200;

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-///  One leaderboard entry: a player's score (meters), rank, and whether it came with the friends' or the global scores
-/// </summary>
+// One leaderboard entry (score in meters)
 public class Score
 {
 	public string playerId;

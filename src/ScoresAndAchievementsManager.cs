@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-///  Google Play game services: signs the player in, reports scores and achievements, and loads the player's,
-///  the global and the friends' scores (after sign-in and after each reported score) for the ranks and the progress bar
-/// </summary>
+// Google Play game services: sign-in, scores and achievements
 public class ScoresAndAchievementsManager
 {
 	// LeaderboardPlayerScopes under the name PageGame uses: C# has no nested type alias, so its value is named here

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A turning indicator in the lower right corner, shown while something is being shared; its owner fades it in and out
-/// </summary>
 public class SharingProgressIndicator : FContainer
 {
 	private FSprite _indicator;

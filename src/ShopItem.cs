@@ -7,6 +7,4 @@ public class ShopItem
 	public int availableCount;
 	public int ownCount;
 	public bool equiped;
-
-	public int upgradePrice { get { return 1000 * (ownCount + 1); } }	// clams for the next upgrade
 }

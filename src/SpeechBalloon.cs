@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A balloon around a wrapped text, its tail on the left pointing at whoever speaks; no wider than maxWidth
-/// </summary>
+// A balloon around a wrapped text, its tail on the left; no wider than maxWidth
 public class SpeechBalloon : FSpacer
 {
 	private FSliceSprite _balloon;

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A bar that shows the fish's speed, tinted while the turbo or the nitro is on; its owner calls Update every frame
-/// </summary>
+// The fish's speed as a bar, tinted while the turbo or the nitro is on
 public class SpeedMeter : FContainer
 {
 	private static Color TURBO_COLOR = NMMath.GetColorFromHex(0xFFD800);

@@ -1,7 +1,6 @@
 using UnityEngine;
 
-// A drop of water thrown up (or down) where something crosses the surface. It heads back to the water line,
-// pulled down above it and lifted below it, fades out as it goes, and is done once it crosses the line.
+// A drop of water thrown up where something crosses the surface; done once it is back
 public class Splash : Actor
 {
 	private const float FADE_SPEED = 1.25f;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-///  The in-app store: its products and their load, buy and restore states. The store is Google Play's (StoreManagerGooglePlay)
-/// </summary>
+// The in-app store: Google Play's (StoreManagerGooglePlay)
 public abstract class StoreManager
 {
 	private static StoreManager _instance;
@@ -45,6 +43,5 @@ public abstract class StoreManager
 		_storeRestoreState = state;
 	}
 
-	public StoreLoadStates storeLoadState { get { return _storeLoadState; } }
 	public StoreBuyStates storeBuyState { get { return _storeBuyState; } }
 }

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A page of the shop (power-ups, outfits, challenges) on its panel. A subclass opens its buy dialog in _dialog and
-/// raises BuyDialogOpened and BuyDialogClosed around it, so that PageShop can stop its own buttons meanwhile.
-/// </summary>
+// A page of the shop; a subclass raises BuyDialogOpened/Closed around its buy dialog
 public class SubPageShop : FContainer
 {
 	public delegate void BuyDialogEventHandler(SubPageShopTypes pageType);

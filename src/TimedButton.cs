@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A button with a badge, a text, a price (when there is one) and a bar that empties over the given seconds.
-/// Its owner calls Update every frame while it is shown and decides what happens when the time is up.
-/// </summary>
+// A button with a bar that empties over the given seconds; its owner acts when time is up
 public class TimedButton : FButton
 {
 	private float _seconds;

@@ -1,6 +1,4 @@
-/// <summary>
-/// Slides the old page off and the new one on, vertically; TransitionSlideUp and TransitionSlideDown set where they go
-/// </summary>
+// Slides the old page off and the new one on, vertically
 public class TransitionSlide : Transition
 {
 	protected float _fromPageStartY;

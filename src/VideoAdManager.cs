@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-///  Video ads (Vungle): whether one can be shown, showing one, and its end
-/// </summary>
+// Video ads (Vungle)
 public class VideoAdManager
 {
 	public delegate void AdEndedEventHandler(bool completed);

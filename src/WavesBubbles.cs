@@ -1,8 +1,6 @@
 using UnityEngine;
 
-// The wave that the water inside the bubbles shows (BubbleWater): a looping table of heights, as fractions of
-// the bubble's water height, that scrolls by currentIdx. The table runs on past one loop so that a reader may
-// look up to EXTRA_POINTS ahead of currentIdx.
+// The wave inside the bubbles: a looping table of heights, scrolled by currentIdx
 public class WavesBubbles
 {
 	private const int LOOP_POINTS = 96;

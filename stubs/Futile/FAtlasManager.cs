@@ -1,6 +1,5 @@
 // Stands in for Futile (the 2D framework the game is written on): the atlases and fonts. Their files are not
-// here, so loading only keeps track of the names, and every element is a blank ELEMENT_WIDTH x ELEMENT_HEIGHT points with the asked name.
-using System.Collections.Generic;
+// here, so loading does nothing, and every element is a blank ELEMENT_WIDTH x ELEMENT_HEIGHT points with the asked name.
 using UnityEngine;
 
 public class FAtlasManager
@@ -8,27 +7,20 @@ public class FAtlasManager
 	public const float ELEMENT_WIDTH = 128;
 	public const float ELEMENT_HEIGHT = 64;
 
-	List<string> _atlasPaths = new List<string>();
-	List<string> _fontNames = new List<string>();
-
 	public void LoadAtlas(string atlasPath)
 	{
-		if (!_atlasPaths.Contains(atlasPath)) _atlasPaths.Add(atlasPath);
 	}
 
 	public void UnloadAtlas(string atlasPath)
 	{
-		_atlasPaths.Remove(atlasPath);
 	}
 
 	public void LoadFont(string name, string elementName, string configPath, float offsetX, float offsetY)
 	{
-		if (!_fontNames.Contains(name)) _fontNames.Add(name);
 	}
 
 	public void UnloadFont(string name)
 	{
-		_fontNames.Remove(name);
 	}
 
 	public FAtlasElement GetElementWithName(string elementName)

@@ -117,7 +117,6 @@ public class FSliceButton : FContainer, FSingleTouchableInterface
 	{
 	}
 
-	public Rect hitRect { get { return _hitRect; } set { _hitRect = value; } }
 	public bool isEnabled { get { return _isEnabled; } set { _isEnabled = value; } }
 	public FLabel label { get { return _label; } }
 	public FSliceSprite sprite { get { return _sprite; } }

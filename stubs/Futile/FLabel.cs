@@ -7,7 +7,6 @@ public class FLabel : FNode
 	public const float CHAR_WIDTH = 6;
 	public const float LINE_HEIGHT = 20;
 
-	protected string _fontName;
 	protected string _text;
 	protected Color _color = Color.white;
 	protected float _anchorX = 0.5f;
@@ -15,7 +14,6 @@ public class FLabel : FNode
 
 	public FLabel(string fontName, string text)
 	{
-		_fontName = fontName;
 		_text = text;
 	}
 

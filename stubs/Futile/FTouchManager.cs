@@ -98,8 +98,7 @@ public class FTouchManager
 			else
 			{
 				_touchOwners.Remove(touch.fingerId);
-				if (touch.phase == TouchPhase.Ended) owner.HandleSingleTouchEnded(touch);
-				else owner.HandleSingleTouchCanceled(touch);
+				owner.HandleSingleTouchEnded(touch);
 			}
 		}
 	}

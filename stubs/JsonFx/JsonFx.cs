@@ -1,5 +1,5 @@
 // Stand-in for JsonFx (JsonFx.Json), the JSON library that the game's save data is written with:
-// public fields and read/write properties of plain classes, lists, arrays, enums (by name) and dictionaries,
+// public fields of plain classes, lists, arrays, enums (by name) and dictionaries,
 // with the JsonConverter hook (src/DateTimeConverter.cs). The parsing is handed on to System.Text.Json.
 using System;
 using System.Collections;
@@ -39,8 +39,7 @@ namespace JsonFx.Json
 			if (type.IsEnum) return JsonValue.Create(value.ToString());
 			if (value is string) return JsonValue.Create((string)value);
 			if (value is bool) return JsonValue.Create((bool)value);
-			if (type.IsPrimitive || value is decimal) return JsonNode.Parse(Convert.ToString(value, CultureInfo.InvariantCulture));
-			if (value is DateTime) return JsonValue.Create((DateTime)value);
+			if (type.IsPrimitive) return JsonNode.Parse(Convert.ToString(value, CultureInfo.InvariantCulture));
 
 			if (value is IDictionary)
 			{
@@ -57,10 +56,6 @@ namespace JsonFx.Json
 
 			JsonObject obj = new JsonObject();
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance)) obj[field.Name] = ToNode(field.GetValue(value), converters);
-			foreach (PropertyInfo property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
-			{
-				if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0) obj[property.Name] = ToNode(property.GetValue(value), converters);
-			}
 			return obj;
 		}
 	}
@@ -88,8 +83,7 @@ namespace JsonFx.Json
 			if (type == typeof(string)) return element.ValueKind == JsonValueKind.String ? element.GetString() : element.GetRawText();
 			if (type.IsEnum) return Enum.Parse(type, element.GetString());
 			if (type == typeof(bool)) return element.GetBoolean();
-			if (type == typeof(DateTime)) return element.GetDateTime();
-			if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(element.GetDouble(), type, CultureInfo.InvariantCulture);
+			if (type.IsPrimitive) return Convert.ChangeType(element.GetDouble(), type, CultureInfo.InvariantCulture);
 
 			if (type.IsArray)
 			{
@@ -117,13 +111,7 @@ namespace JsonFx.Json
 			foreach (JsonProperty property in element.EnumerateObject())
 			{
 				FieldInfo field = type.GetField(property.Name, BindingFlags.Public | BindingFlags.Instance);
-				if (field != null)
-				{
-					field.SetValue(result, FromElement(property.Value, field.FieldType, converters));
-					continue;
-				}
-				PropertyInfo info = type.GetProperty(property.Name, BindingFlags.Public | BindingFlags.Instance);
-				if (info != null && info.CanWrite) info.SetValue(result, FromElement(property.Value, info.PropertyType, converters));
+				if (field != null) field.SetValue(result, FromElement(property.Value, field.FieldType, converters));
 			}
 			return result;
 		}

@@ -30,7 +30,6 @@ namespace UnityEngine
 	public class Coroutine
 	{
 		internal IEnumerator routine;
-		internal bool done;
 	}
 
 	public class MonoBehaviour : Behaviour

@@ -38,23 +38,6 @@ public class FlowTests
 		Stats.instance.coinsTotal = 249;
 	}
 
-	// What the game writes to the console (the stand-ins of the ads and the rating prompt "show" there)
-	private static string Logged(Action play)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			play();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return log.ToString();
-	}
-
 	[Fact]
 	public void BoostsArePaidWithClamsBeforeARunAndALockedOneSaysSo()
 	{
@@ -371,7 +354,7 @@ public class FlowTests
 	[Fact]
 	public void TheRatingPromptAsksOnlyWhileTheResultsShow()
 	{
-		string beforeTheResults = Logged(() =>
+		string beforeTheResults = Game.Logged(() =>
 		{
 			StartTutorialDone();
 			Stats.instance.starsCollected = 2;
@@ -379,7 +362,7 @@ public class FlowTests
 			PlayUntilCaught();
 		});
 		Assert.True(Game.Shows("Clam Collector"));
-		string results = Logged(() => Game.Wait(10));
+		string results = Game.Logged(() => Game.Wait(10));
 
 		Assert.DoesNotContain("UniRate", beforeTheResults);
 		Assert.True(Game.Shows("Bubble jumps: " + Stats.instance.bubbleHopsGame));
@@ -389,7 +372,7 @@ public class FlowTests
 	[Fact]
 	public void InterstitialsShowFromTheFourthSessionAtMostEveryThreeMinutesAndNeverAfterAPurchase()
 	{
-		string firstSessions = Logged(() =>
+		string firstSessions = Game.Logged(() =>
 		{
 			Game.Start();
 			for (int session = 2; session <= 3; session++)
@@ -400,7 +383,7 @@ public class FlowTests
 		});
 		Assert.DoesNotContain("interstitial shown", firstSessions);
 
-		string fourthSession = Logged(() =>
+		string fourthSession = Game.Logged(() =>
 		{
 			Engine.Pause(true);
 			Engine.Pause(false);
@@ -411,11 +394,11 @@ public class FlowTests
 
 		double shownAt = Convert.ToDouble(PlayerPrefs.GetString("LastAdShownTime"));
 		PlayerPrefs.SetString("LastAdShownTime", Convert.ToString(shownAt - 181));
-		Assert.Equal(new[] { "PageTitle" }, Interstitials(Logged(() => { Game.Tap("Shop"); Game.Back(); })));
+		Assert.Equal(new[] { "PageTitle" }, Interstitials(Game.Logged(() => { Game.Tap("Shop"); Game.Back(); })));
 
 		PlayerPrefs.SetString("LastAdShownTime", "0");
 		PlayerPrefs.SetInt("HasMadePurchase", 1);
-		Assert.Empty(Interstitials(Logged(() => { Game.Tap("Shop"); Game.Back(); })));
+		Assert.Empty(Interstitials(Game.Logged(() => { Game.Tap("Shop"); Game.Back(); })));
 	}
 
 	private static string[] Interstitials(string console)

@@ -76,6 +76,23 @@ public static class Game
 		Wait(wait);
 	}
 
+	// What the game writes to the console (the stand-ins of the ads, the rating prompt and Google Play games "show" there)
+	public static string Logged(Action play)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			play();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	public static string Screen()
 	{
 		return Futile.DescribeScreen();

@@ -327,6 +327,11 @@ public class RunTests
 		Assert.Contains("\"distanceRecord\":" + distance, PlayerPrefs.GetString("Stats"));
 		Game.Wait(2);
 		Assert.True(Game.Shows("Play again"));
+
+		// The run's distance was reported to the leaderboard that the settings page opens
+		Game.Back();
+		Game.Tap("Settings");
+		Assert.Contains("PlayGameServices: leaderboard Best_Distance: Player " + distance, Game.Logged(() => Game.Tap("Button_Leaderboards_G+")));
 	}
 
 	[Fact]

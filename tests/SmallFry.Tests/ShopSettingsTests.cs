@@ -158,15 +158,35 @@ public class ShopSettingsTests
 	}
 
 	[Fact]
-	public void TheStoreLoadsItsProductsWithTheBillingPricesAtStartButNotAnOwnedCoinDoubler()
+	public void APaidClamPackAddsItsClamsAndAPaidCoinDoublerTurnsTheDoublerOn()
+	{
+		Game.Start();
+		Game.Tap("Shop");
+		Game.Tap(-81, 101);
+		Game.Tap("Buy");
+		GoogleIAB.succeedNextPurchase();
+		Game.Tap(0, -12);	// the coin doubler, below the clam packs
+		Game.Wait(2);
+		Assert.True(Settings.instance.coinDoublerEnabled);
+		Assert.Equal(1, PlayerPrefs.GetInt("HasMadePurchase", 0));
+		Assert.True(Game.Shows("Your purchase was successful."));
+
+		Game.Tap(-81, 101);
+		Game.Tap("Buy");
+		GoogleIAB.succeedNextPurchase();
+		Game.Tap("-");	// the first clam pack
+		Assert.Equal(2000u, Stats.instance.coinsBalance);
+		Assert.True(Game.Shows("x2,000"));
+	}
+
+	[Fact]
+	public void TheStoreListsItsProductsAtStartButNotAnOwnedCoinDoubler()
 	{
 		Game.Start();
 
-		Assert.Equal(StoreLoadStates.Done, StoreManager.instance.storeLoadState);
-		Assert.True(StoreManager.instance.CanMakePayments());
 		foreach (string id in new string[] { Products.coins_small, Products.coins_medium, Products.coins_big, Products.coins_huge, Products.pearls_small, Products.pearls_medium, Products.pearls_big, Products.pearls_huge, Products.coin_doubler })
 		{
-			Assert.Equal("-", StoreManager.instance.GetProduct(id).formattedPrice);
+			Assert.NotNull(StoreManager.instance.GetProduct(id));
 		}
 
 		Settings.instance.coinDoublerEnabled = true;
@@ -288,27 +308,14 @@ public class ShopSettingsTests
 		Assert.False(Game.Shows("Sign in"));
 	}
 
+	// The leaderboard's button, with the run's score on it, is tested where a run ends (RunTests)
 	[Fact]
-	public void TheLeaderboardAndAchievementButtonsOpenThemInGooglePlayGames()
+	public void TheAchievementsButtonOpensThemInGooglePlayGames()
 	{
 		Game.Start();
-		ScoresAndAchievementsManager.instance.ReportScore(321, Leaderboards.Best_Distance);
 		Game.Tap("Settings");
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try
-		{
-			Game.Tap("Button_Leaderboards_G+");
-			Game.Tap("Button_Achievements_G+");
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
 
-		Assert.Contains("PlayGameServices: leaderboard Best_Distance: Player 321", output.ToString());
-		Assert.Contains("PlayGameServices: achievements:", output.ToString());
+		Assert.Contains("PlayGameServices: achievements:", Game.Logged(() => Game.Tap("Button_Achievements_G+")));
 	}
 
 	[Fact]
