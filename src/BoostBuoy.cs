@@ -188,6 +188,9 @@ public class BoostBuoy : FContainer
 	
 	public void UpdateBuoy()
 	{
+		if(_boost == null)
+			return;
+		
 		if(Settings.instance.activeBoosts.Contains(_boost.boostId) && !_on)
 		{
 			_on = true;

@@ -2801,7 +2801,7 @@ public class Field : FContainer, FSingleTouchableInterface {
 		CoinGroup coinGroup = _coinGroups.GetObject();
 		coinGroup.coinCount = 0;
 		coinGroup.fieldX = x + 50f;
-		coinGroup.fieldY = y;
+		coinGroup.fieldY = depth;
 		coinGroup.layer = _backgroundContainer;
 		float spacing = -depth / 3.1f;
 		
@@ -4232,7 +4232,7 @@ public class Field : FContainer, FSingleTouchableInterface {
 		
 		SoundPlayer.instance.SetMusicVolume(_musicVolume);
 		
-		if(_fry.state == FishStates.Eaten)
+		if(_fry.state == FishStates.Eaten && _state != FieldStates.Game_Over)
 		{
 			_state = FieldStates.Game_Over;
 			
@@ -4365,7 +4365,7 @@ public class Field : FContainer, FSingleTouchableInterface {
 		
 		if(_shark.shakeTime > 0)
 		{
-			_shakeTime = _fry.shakeTime;
+			_shakeTime = _shark.shakeTime;
 		}
 		
 		if(_fry.bottomTime > 0)

@@ -60,6 +60,7 @@ public class Fish : ActorContainer
 			_tail.SetElementByName("Fish_0_Tail");
 
 			_tail.x = _body.width * 0.42f;
+			_tail.y = 0;
 			break;
 		case 1:
 			_body.SetElementByName("Fish_1");

@@ -928,7 +928,7 @@ public class Fry : FContainer
 			{
 				this.TurnNitroOff();
 			}
-			else
+			else if (this._isTurboActive)
 			{
 				this.TurnTurboOff();
 			}
@@ -1766,14 +1766,14 @@ public class Fry : FContainer
 			{
 				if (this._rotationSpinning > 0)
 				{
-					this._rotationSpinning -= (float)System.Math.PI * 2f;
+					this._rotationSpinning -= 360f;
 				}
 			}
 			else
 			{
 				if (this._rotationSpinning < 0)
 				{
-					this._rotationSpinning += (float)System.Math.PI * 2f;
+					this._rotationSpinning += 360f;
 				}
 			}
 		}

@@ -48,8 +48,8 @@ public static class ArrayExtensions
         var divider = items.Length;
         for( int i = 0; i < divider; i++ )
         {
-            var sourceIndex = NMRandom.Int(divider);
-            var destIndex = NMRandom.Int(divider);
+            var sourceIndex = i;
+            var destIndex = NMRandom.Range(i, divider);
             var t = items[sourceIndex];
             items[sourceIndex] = items[destIndex];
             items[destIndex] = t;

@@ -412,10 +412,10 @@ public class NMMath
     }
 
     public static int Wrap(int input, int range) {
-        return (input + (range * 1000000)) % range;
+        return (input % range + range) % range;
     }
 
     public static float Wrap(float input, float range) {
-        return (input + (range * 1000000)) % range;
+        return (input % range + range) % range;
     }
 }

@@ -112,14 +112,14 @@ public class Ocean:FSprite
 					int v2 = index * 4 + 1;
 					int v3 = index * 4 + 2;
 					int v4 = index * 4 + 3;
-					_gridVertices[v1].x = startX + tileWidth*j;
-					_gridVertices[v1].y = startY + tileHeight*(i)+tileHeight;
-					_gridVertices[v2].x = startX + tileWidth*j+tileWidth;
-					_gridVertices[v2].y = startY + tileHeight*(i)+tileHeight;
-					_gridVertices[v3].x = bottomStartX + bottomTileWidth*j+bottomTileWidth;
-					_gridVertices[v3].y = startY + tileHeight*(i);
+					_gridVertices[v1].x = startX + _tileWidth*j;
+					_gridVertices[v1].y = startY + _tileHeight*(i)+tileHeight;
+					_gridVertices[v2].x = startX + _tileWidth*j+tileWidth;
+					_gridVertices[v2].y = startY + _tileHeight*(i)+tileHeight;
+					_gridVertices[v3].x = bottomStartX + bottomTileWidth*j+tileWidth*_bottomScale;
+					_gridVertices[v3].y = startY + _tileHeight*(i);
 					_gridVertices[v4].x = bottomStartX + bottomTileWidth*j;
-					_gridVertices[v4].y = startY + tileHeight*(i);
+					_gridVertices[v4].y = startY + _tileHeight*(i);
 				}
 			}
 			

@@ -284,9 +284,9 @@ public class Shark : FContainer {
 					_snapping = true;
 					_snapProgress = 0;
                     SoundPlayer.instance.PlaySound("Voice_Shark_Bite");
+					Stats.instance.sharkSnapsGame++;
+					Stats.instance.sharkSnapsTotal++;
 				}
-				Stats.instance.sharkSnapsGame++;
-                Stats.instance.sharkSnapsTotal++;
 			}
 		}
 		

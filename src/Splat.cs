@@ -39,7 +39,7 @@ public class Splat : FSprite
 		}
 		else
 		{
-			float k = (_progress - 0.1f) * 1.0526f;
+			float k = (_progress - 0.05f) * 1.0526f;
 			alpha = NMMath.Lerp_ease(1, 0, k, EaseMethods.easeMethodInQuint);
 			_scaleY += time*0.1f;
 			y-= time*15;

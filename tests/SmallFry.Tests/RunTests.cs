@@ -96,6 +96,10 @@ public class RunTests
 		Assert.True(Stats.instance.distanceSwimGame > 0 && Stats.instance.distanceFlyGame > 0);
 		Assert.Equal((uint)(field.offsetX / Defines.METER), Stats.instance.distanceGame);
 		Assert.True(Game.Shows(Stats.instance.distanceGame + "m"));
+
+		// The ocean's tiles scroll with the distance, wrapped to one tile
+		Ocean ocean = (Ocean)Private(field, "_ocean");
+		Assert.Equal(ocean.offset - Math.Floor(ocean.offset / ocean.tileWidth) * ocean.tileWidth, ocean.wrappedOffset, 3);
 	}
 
 	[Fact]
@@ -173,6 +177,12 @@ public class RunTests
 		Assert.True(field.fry.isNitroActive);
 		Assert.Equal(1u, Stats.instance.nitrosGame);
 		Assert.Contains("sprite Nitro", Game.Screen());
+
+		// An asteroid pops the bubble: the fish spins as it falls, within one turn, into the sea
+		Add(field, "AddAsteroid", field.fry.fieldX, field.fry.fieldY, "Asteroid");
+		float spin = 0;
+		Assert.True(WaitUntil(() => (spin = Math.Max(spin, Math.Abs((float)Private(field.fry, "_rotationSpinning")))) > 0 && field.fry.state == FishStates.Swiming, 10));
+		Assert.True(spin < 360);
 	}
 
 	[Fact]
@@ -318,8 +328,11 @@ public class RunTests
 	{
 		Field field = StartRun();
 		Stats.instance.pearlsTotal = 1;
+		int gameOvers = 0;
+		field.GameOver += () => gameOvers++;
 
 		GetEaten(field);
+		Assert.Equal(1, gameOvers);
 		uint distance = Stats.instance.distanceGame;
 		Game.Tap("Skip");
 		Assert.True(WaitUntil(() => Game.page == PageTypes.GameOverPage, 10));
