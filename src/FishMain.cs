@@ -193,8 +193,8 @@ public class FishMain : MonoBehaviour
 				if(Chartboost.CBBinding.hasCachedInterstitial( placement ))
 				{
 					Chartboost.CBBinding.showInterstitial( placement );
+					AdShown( placement );
 				}
-				AdShown( placement );
 			}
 			else
 			{

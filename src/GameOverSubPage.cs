@@ -136,8 +136,8 @@ public class GameOverSubPage : FishSpacer
 				FWipeSprite water = new FWipeSprite ("Progress_Water");
 				AttachTo (water, _bottom);
 				
-				float waterAmount = (float)Stats.instance.distanceSwimGame / (float)Stats.instance.distanceGame;
-				float spaceAmount = (float)(Stats.instance.distanceFloatGame + Stats.instance.distanceHyperSpaceGame) / (float)Stats.instance.distanceGame;
+				float waterAmount = (float)Stats.instance.distanceSwimGame / (float)System.Math.Max(Stats.instance.distanceGame, 1u);
+				float spaceAmount = (float)(Stats.instance.distanceFloatGame + Stats.instance.distanceHyperSpaceGame) / (float)System.Math.Max(Stats.instance.distanceGame, 1u);
 				
 				water.wipeLeftAmount = waterAmount;
 				space.wipeRightAmount = spaceAmount;

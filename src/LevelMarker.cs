@@ -392,9 +392,9 @@ public class LevelMarker : FContainer
 			{
 				int counter = (int)NMMath.Lerp(0, _rewardAmount, Mathf.Clamp01(_stateProgress));
 				_rewardAmountLabel.text = "x" + counter.ToString("#,##0");
+				
+				SoundPlayer.instance.PlaySound("Coin_Collect");
 			}
-			
-			SoundPlayer.instance.PlaySound("Coin_Collect");
 			
 			if(_stateProgress >= 1)
 			{
@@ -437,7 +437,7 @@ public class LevelMarker : FContainer
 			
 			if(_stateProgress > 0.666f)
 			{
-				bubbleAlpha = Mathf.Max(1 - _stateProgress * 3, 0);
+				bubbleAlpha = Mathf.Min((_stateProgress - 0.666f) * 3, 1);
 				_progressFull.alpha = bubbleAlpha;
 				_progressEmpty.alpha = bubbleAlpha;
 			}
@@ -447,7 +447,28 @@ public class LevelMarker : FContainer
 				_starsCollected = 0;
 				_starsNeeded = Stats.instance.GetNrOfStarsNeededToPassLevel(_currentLevel);
 				
-				_rewardAmount = Stats.instance.GetLevelReward(_currentLevel);
+				_rewardBoost = Boosts.instance.GetUnlockedBoostForLevel(_currentLevel + 1);
+				_rewardType = _rewardBoost != null ? LevelRewardTypes.Boost : LevelRewardTypes.Coins;
+				_rewardAmount = _rewardBoost != null ? 0 : Stats.instance.GetLevelReward(_currentLevel);
+				
+				if(_rewardBoost != null)
+				{
+					_rewardBoostPower = _rewardBoost.power + 1;
+					_rewardBadge.SetElementByName(_rewardBoost.element + "_" + _rewardBoostPower);
+					_rewardBadge.scale = 0.75f;
+					_rewardAmountLabel.text = (_rewardBoost.power < 0 ? TextManager.GetInstance().GetText("BOOST_UNLOCKED") : "Boost Upgrade:") + " " + TextManager.GetInstance().GetText(_rewardBoost.name);
+				}
+				else
+				{
+					_rewardBadge.SetElementByName("Game_Over_Clam_Badge");
+					_rewardBadge.scale = 1;
+				}
+				
+				if(_rewardSubText != null)
+				{
+					_rewardSubText.text = _rewardBoost != null ? "(" + TextManager.GetInstance().GetText(_rewardBoost.descriptions[_rewardBoostPower]) + ")" : "";
+				}
+				_rewardSpacer.UpdatePositions();
 				
 				_progressFull.alpha = 1;
 				_progressEmpty.alpha = 1;

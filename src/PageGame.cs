@@ -383,7 +383,7 @@ public class PageGame : Page {
         Challenges.instance.Save();
         DailyChallenge.instance.Save();
 
-        StartListening();
+        StopListening();
 
         Dialog dialog = new DialogPause();
         dialog.Show(DialogAnimations.GrowShrinkAlpha);
@@ -826,7 +826,7 @@ public class PageGame : Page {
                 Stats.instance.distanceHyperSpaceTotal += diff;
             }
             if (_field.fry.shieldTime > 0) {
-                Stats.instance.distanceShieldStreak++;
+                Stats.instance.distanceShieldStreak += diff;
             } else {
                 Stats.instance.distanceShieldStreak = 0;
             }
@@ -1421,6 +1421,7 @@ public class PageGame : Page {
     private void HandleBottleCollected(Bottle bottle) {
         if (DailyChallenge.instance.syncState == DailyChallengeRemoteTimeState.Succes) {           
             if (_dailyChallenge != null && _dailyChallenge.state == DailyChallengeMessageState.Closing) { // wait for closing message to finish
+              _dailyChallenge.Closed -= DailyChallengeMessageClosed;
               _dailyChallenge = null;
             }
 
@@ -1437,7 +1438,7 @@ public class PageGame : Page {
 
             float rotation = bottle.rotation;
 
-            UnityEngine.Vector2 velocity = new UnityEngine.Vector2(_field.fry.x - bottle.fieldX, _field.fry.y - bottle.fieldY);
+            UnityEngine.Vector2 velocity = new UnityEngine.Vector2(_field.fry.fieldX - bottle.fieldX, _field.fry.fieldY - bottle.fieldY);
             velocity = velocity.normalized;
             velocity *= NMRandom.Range(60f, 70f);            
             _dailyChallenge.CollectBottle(bottle.idx, screenX, screenY, scale, rotation, velocity);
@@ -1724,7 +1725,7 @@ public class PageGame : Page {
 
     private void HandleHeadStartButtonRelease(FButton button) {
         _field.fry.Boost(Defines.HEAD_START_DISTANCE, true);
-        Stats.instance.coinsBalance -= (uint)Defines.HEAD_START_PRICE;
+        Stats.instance.coinsBalance -= Math.Min((uint)Defines.HEAD_START_PRICE, Stats.instance.coinsBalance);
         Stats.instance.coinsBalance = Math.Max(0, Stats.instance.coinsBalance);
         Stats.instance.coinsSpend += (uint)Defines.HEAD_START_PRICE;
         Stats.instance.Save();

@@ -90,7 +90,7 @@ public class SoundPlayer : MonoBehaviour {
 			if (filename.IndexOf(".meta") > -1)
 				return false;
 			
-			if (filename.IndexOf(filetype) > -1)
+			if (filename.EndsWith("." + filetype))
 				return true;
 		}
 		return false;
@@ -108,10 +108,13 @@ public class SoundPlayer : MonoBehaviour {
         var www = new WWW("file://" + path);
 		AudioClip myAudioClip = www.audioClip;
 		
-		while(!myAudioClip.isReadyToPlay)
+		while(!myAudioClip.isReadyToPlay && www.error == null)
 		{
 			yield return www;
 		}
+		
+		if(www.error != null)
+			yield break;
 
 		AudioClip clip = www.GetAudioClip(false);
 		
@@ -134,7 +137,7 @@ public class SoundPlayer : MonoBehaviour {
 				number = Convert.ToInt32(parts[parts.Length-1]);	
 			}
 			
-			name = parts[parts.Length-3] + "_" + parts[parts.Length-2];
+			name = IsInt(parts[parts.Length-1]) ? clip.name.Substring(0, clip.name.LastIndexOf('_')) : clip.name;
 			
 			Debug.Log("Replacing audio item: " + name + "_" + number);
 		}

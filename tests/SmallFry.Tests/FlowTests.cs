@@ -339,16 +339,20 @@ public class FlowTests
 	public void ALevelUpWithoutANewBoostPaysClams()
 	{
 		StartTutorialDone();
-		Stats.instance.level = 2;
-		Stats.instance.starsCollected = 4;
+		Stats.instance.level = 1;
+		Stats.instance.starsCollected = 3;
 		OneClamShortOfTheFirstChallenge();
+		Challenges.instance.GetActiveChallenge(0).difficulty = 6;	// one star to level 2 (a new boost), five more to level 3
 		PlayUntilCaught();
-		Game.Wait(5);
+		Game.Wait(4);
+		Assert.True(Game.Shows("Level up!") && Game.Shows("New boost: Shark Nap"));
+		Game.Wait(8);
 		Assert.True(Game.Shows("Level up!") && Game.Shows("x1,000"));
+		Assert.False(Game.Shows("New boost: Shark Nap"));
 		Game.Wait(5);
 		Assert.Equal(3, Stats.instance.level);
 		Assert.Equal(Stats.instance.coinsGame + 1000, Stats.instance.coinsBalance);
-		Assert.Empty(Stats.instance.newBoost);
+		Assert.Equal(new[] { "shark_time" }, Stats.instance.newBoost);
 	}
 
 	[Fact]
