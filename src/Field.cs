@@ -2999,7 +2999,7 @@ public class Field : FContainer, FSingleTouchableInterface {
 		
 		float distanceMeters = distance / Defines.METER;
 		
-		float difficultyNoviceModifier = Mathf.Clamp01(((float)Stats.instance.distanceRecord - Defines.DIFFICULTY_FACTOR_NOVICE_MEASURE_DISTANCE_START) / (Defines.DIFFICULTY_FACTOR_NOVICE_MEASURE_DISTANCE_END - Defines.DIFFICULTY_FACTOR_NOVICE_MEASURE_DISTANCE_START));
+		float difficultyNoviceModifier = Mathf.Clamp01((Stats.instance.distanceRecord - Defines.DIFFICULTY_FACTOR_NOVICE_MEASURE_DISTANCE_START) / (Defines.DIFFICULTY_FACTOR_NOVICE_MEASURE_DISTANCE_END - Defines.DIFFICULTY_FACTOR_NOVICE_MEASURE_DISTANCE_START));
 		float difficultyFactorNoviceMax = Mathf.Lerp(Defines.DIFFICULTY_FACTOR_NOVICE_MAX, 1, difficultyNoviceModifier);
 		float t = Mathf.Clamp01(distanceMeters / Defines.DIFFICULTY_FACTOR_NOVICE_ENDS_AT_DISTANCE);
 		_difficultyFactorNovice = Mathf.Lerp(difficultyFactorNoviceMax, 1.0f, t);

@@ -405,7 +405,7 @@ public class FishMain : MonoBehaviour
 	private void AdShown( string placement )
 	{
 		PlayerPrefs.SetString("LastAdShownTime", System.Convert.ToString((System.DateTime.UtcNow - System.DateTime.MinValue).TotalSeconds) );
-		Debug.Log ("AD WAS SHOWN " + placement + " time:" + PlayerPrefs.GetString("LastAdShownTime") as string);
+		Debug.Log ("AD WAS SHOWN " + placement + " time:" + PlayerPrefs.GetString("LastAdShownTime"));
 	}
 	
 	private void AdShown( int hash )

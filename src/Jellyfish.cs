@@ -136,8 +136,7 @@ public class Jellyfish : ActorContainer
 		
 		if(_shockTime > 0)
 		{
-			float shockTime = _shockTime;
-			float shockAmount = Mathf.Lerp(0.5f, 1.5f, NMMath.EaseInCirc(Mathf.Clamp01(shockTime / 0.25f)));
+			float shockAmount = Mathf.Lerp(0.5f, 1.5f, NMMath.EaseInCirc(Mathf.Clamp01(_shockTime / 0.25f)));
 			x = _fieldX - offsetX + NMRandom.Range(-shockAmount, shockAmount);
 			y = _fieldY - offsetY + NMRandom.Range(-shockAmount, shockAmount);
 		}

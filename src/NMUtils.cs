@@ -205,7 +205,7 @@ public class NMMath
     }
 
     public static float CalcAngleFromVector(Vector2 v) {
-        return (float)Mathf.Atan2(v.y, v.x);
+        return Mathf.Atan2(v.y, v.x);
     }
 
     public static float S_curve(float t) {

@@ -72,8 +72,8 @@ public class Ocean:FSprite
 		FAtlasElement element = Futile.atlasManager.GetElementWithName(elementName);
 		_tileWidth = element.sourceSize.x*tileScaleX;
 		_tileHeight = element.sourceSize.y*tileScaleY;
-		_tilesX = (int)Mathf.CeilToInt(_totalWidth/_tileWidth);
-		_tilesY = (int)Mathf.CeilToInt(_totalHeight/_tileHeight);
+		_tilesX = Mathf.CeilToInt(_totalWidth/_tileWidth);
+		_tilesY = Mathf.CeilToInt(_totalHeight/_tileHeight);
 		int nrOfTiles = _tilesX * _tilesY;
 		this.Init(FFacetType.Quad,Futile.atlasManager.GetElementWithName(elementName),nrOfTiles);
 		
@@ -197,7 +197,7 @@ public class Ocean:FSprite
 	
 	public float CalcX(float oceanX,float oceanY)
 	{
-		float oceanBackWidth = (float)_totalWidth*_bottomScale;
+		float oceanBackWidth = _totalWidth*_bottomScale;
 		float scale = NMMath.Lerp(bottomScale,1.0f,oceanY);
 		float oceanWidth = NMMath.Lerp(oceanBackWidth,_totalWidth,oceanY);
 		float start = (-_anchorX*oceanWidth)+_wrappedOffset*(scale);

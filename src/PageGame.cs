@@ -207,7 +207,7 @@ public class PageGame : Page {
         _pearlDisplayX = _pearlContainer.x;
         _pearlsDisplayed = Stats.instance.pearlsBalance;
 
-        if (Defines.FREEMIUM == false && (long)Stats.instance.coinsBalance > Defines.HEAD_START_PRICE && Stats.instance.currentTutorialStep == 4) {
+        if (Defines.FREEMIUM == false && Stats.instance.coinsBalance > Defines.HEAD_START_PRICE && Stats.instance.currentTutorialStep == 4) {
             ShowButtonHeadStart();
         }
         if (Defines.FREEMIUM && Boosts.instance.CountUnlockedBoosts() > 0) {
@@ -270,7 +270,7 @@ public class PageGame : Page {
         int section = (_field.section + 1);
         uint scoreMeters = (uint)(section * Defines.SECTION_SIZE / Defines.METER);
         _progressBar.AddMarker(ProgressMarkerTypes.Shark, _field.shark.fieldX, " ", null);
-        _progressBar.AddMarker(ProgressMarkerTypes.Section_Even, section * (float)Defines.SECTION_SIZE, string.Format(_distanceText, scoreMeters.ToString("#,##0")), null);
+        _progressBar.AddMarker(ProgressMarkerTypes.Section_Even, section * Defines.SECTION_SIZE, string.Format(_distanceText, scoreMeters.ToString("#,##0")), null);
         _checkProgressBarTimer = 1.0f;
 
         _buttonPause.SignalRelease += HandlePauseButtonRelease;
@@ -892,11 +892,11 @@ public class PageGame : Page {
             Score score = ScoresAndAchievementsManager.instance.GetScoreInRange(Leaderboards.Best_Distance, min, max);
             if (score != null) {
                 if (score.scope == ScoresAndAchievementsManager.Scope.Friends) {
-                    _progressBar.AddMarker(ProgressMarkerTypes.Score, (float)score.score * Defines.METER, score.alias + ", #" + score.rank + " " + TextManager.GetInstance().GetText("FRIENDS"), score.playerId);
+                    _progressBar.AddMarker(ProgressMarkerTypes.Score, score.score * Defines.METER, score.alias + ", #" + score.rank + " " + TextManager.GetInstance().GetText("FRIENDS"), score.playerId);
                 } else {
                     // Bias it so that it shows up every 200 ahead of the player
                     if (_lastGlobalScore == 0 || score.score - _lastGlobalScore > 200) {
-                        _progressBar.AddMarker(ProgressMarkerTypes.Score, (float)score.score * Defines.METER, score.alias + ", #" + score.rank + " " + TextManager.GetInstance().GetText("GLOBAL"), score.playerId);
+                        _progressBar.AddMarker(ProgressMarkerTypes.Score, score.score * Defines.METER, score.alias + ", #" + score.rank + " " + TextManager.GetInstance().GetText("GLOBAL"), score.playerId);
                         _lastGlobalScore = score.score;
                     }
                 }
@@ -1030,7 +1030,7 @@ public class PageGame : Page {
     }
 
     private void ShowButtonHeadStart() {        
-        _buttonHeadStart = new TimedButton(TextManager.GetInstance().GetText("GAME_BUTTON_HEAD_START"), "Button_Timed_Badge_Head_Start", "Coin_0", (int)Defines.HEAD_START_PRICE, Defines.HEAD_START_TIME);        
+        _buttonHeadStart = new TimedButton(TextManager.GetInstance().GetText("GAME_BUTTON_HEAD_START"), "Button_Timed_Badge_Head_Start", "Coin_0", Defines.HEAD_START_PRICE, Defines.HEAD_START_TIME);        
         _buttonHeadStart.scale = 0.7f;
         _buttonHeadStart.y = -Futile.screen.halfHeight - _buttonHeadStart.sprite.element.sourceSize.y;
         FishMain.stageGui.AddChild(_buttonHeadStart);
@@ -1389,7 +1389,7 @@ public class PageGame : Page {
                     break;
                 }
 
-                if ((float)Stats.instance.distanceGame > 125.0f) {
+                if (Stats.instance.distanceGame > 125.0f) {
                     _checkForDailyChallengeStart = false;
                 } else {
                     _checkForDailyChallengeTimer = 0.5f;
@@ -1606,7 +1606,7 @@ public class PageGame : Page {
     private void HandleNextSection() {        
         int section = (_field.section + 1);
         uint scoreMeters = (uint)(section * Defines.SECTION_SIZE / Defines.METER);
-        _progressBar.AddMarker(section % 2 == 0 ? ProgressMarkerTypes.Section_Even : ProgressMarkerTypes.Section_Odd, section * (float)Defines.SECTION_SIZE, scoreMeters.ToString("#,##0") + "m", null);
+        _progressBar.AddMarker(section % 2 == 0 ? ProgressMarkerTypes.Section_Even : ProgressMarkerTypes.Section_Odd, section * Defines.SECTION_SIZE, scoreMeters.ToString("#,##0") + "m", null);
         
         if (_field.fry.fieldY < 0.0f) {            
             Stats.instance.bouysPassedWaterGame++;

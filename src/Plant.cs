@@ -42,8 +42,8 @@ public class Plant : Actor
 			
 			for(int i = 0; i < _nrOfSections; i++)
 			{
-				float offset1 = (float)Mathf.Cos(_progress + i) * _amplitude;
-				float offset2 = (float)Mathf.Cos(_progress + (i + 1)) * _amplitude;
+				float offset1 = Mathf.Cos(_progress + i) * _amplitude;
+				float offset2 = Mathf.Cos(_progress + (i + 1)) * _amplitude;
 				if(i == 0)
 				{
 					offset1 = 0;

@@ -56,8 +56,8 @@ public class SoundPlayer : MonoBehaviour {
 	
 	public void Init()
 	{
-		_soundSource = (AudioSource)_soundPlayerGameObject.AddComponent< AudioSource >();
-		AudioListener listener = (AudioListener)_soundPlayerGameObject.AddComponent< AudioListener >();
+		_soundSource = _soundPlayerGameObject.AddComponent< AudioSource >();
+		AudioListener listener = _soundPlayerGameObject.AddComponent< AudioListener >();
 		
 		bool disabled = _soundSource.enabled;
 		disabled = !disabled;
