@@ -5,7 +5,7 @@ public class BubbleWater : FSprite
 	private const int _nrOfSections = 12;
 	private const int _nrOfVertices = 48;
 	
-	Vector2[] _vertices = new Vector2[48];
+	Vector2[] _vertices = new Vector2[_nrOfVertices];
 	
 	float _radius;
 	

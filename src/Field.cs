@@ -578,7 +578,7 @@ public class Field : FContainer, FSingleTouchableInterface {
 		_scrollBottomYDest = -Futile.screen.halfHeight + Defines.FISH_SCROLL_Y_BOTTOM_MARGIN_WATER * Futile.screen.height;
 		_scrollBottomY = _scrollBottomYDest;
 		
-		this.scale = _scaleDest = 1.7f;
+		this.scale = _scaleDest = Defines.FIELD_MAX_SCALE;
 		_lastTouchTime = Time.realtimeSinceStartup;
 		_lastTouchDelta = 0;
 		

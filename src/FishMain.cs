@@ -74,7 +74,7 @@ public class FishMain : MonoBehaviour
 	private void Start()
 	{
 		SoundPlayer.instance.Init();
-		SoundPlayer.instance.SetSoundVolume(0.8f);
+		SoundPlayer.instance.SetSoundVolume(Defines.SOUND_VOLUME);
 		instance = this;
 
 #if UNITY_ANDROID

@@ -146,10 +146,10 @@ public class LoadingPage : Page
 		SoundPlayer.instance.SetVolume("Sound FXs", (!Settings.instance.soundFxOn) ? 0f : 1f);
 		SoundPlayer.instance.SetVolume("Voices", (!Settings.instance.soundFxOn) ? 0f : 1f);
 		AudioController.EnableMusic(Settings.instance.musicOn);
-		PlayerPrefs.SetInt(LoadingPage._key_last_version_played, 16);
+		PlayerPrefs.SetInt(LoadingPage._key_last_version_played, Defines.VERSION);
 		if (!PlayerPrefs.HasKey(LoadingPage._key_first_version_played))
 		{
-			PlayerPrefs.SetInt(LoadingPage._key_first_version_played, 16);
+			PlayerPrefs.SetInt(LoadingPage._key_first_version_played, Defines.VERSION);
 		}
 		PlayerPrefs.Save();
 	}

@@ -119,7 +119,7 @@ public class PageGame : Page {
         _stateMachine.AddEventHandler(GameEvents.Save_Free, GameStates.In_Shark, Action16);
         _stateMachine.AddEventHandler(GameEvents.Done, GameStates.Watch_Ad, Action17);
         _stateMachine.AddEventHandler(GameEvents.Cancel, GameStates.Watch_Ad, Action18);
-        _stateMachine.state = 0;
+        _stateMachine.state = GameStates.Idle;
     }
 
     public override void Start() {
