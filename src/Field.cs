@@ -2022,10 +2022,10 @@ public class Field : FContainer, FSingleTouchableInterface {
 			float sx = _sectionMarker.fieldX;
 			float sy = _sectionMarker.fieldY + -Defines.WATER_DEPTH;
 			
-			float swordFishDist = NMMath.calcSquaredDistance(sx, sy, _fry.fieldX, _fry.fieldY);
-			float swordFishCombinedR = Mathf.Pow(radius + _sectionMarker.width * 0.7f, 2f);
+			float markerFishDist = NMMath.calcSquaredDistance(sx, sy, _fry.fieldX, _fry.fieldY);
+			float markerCombinedR = Mathf.Pow(radius + _sectionMarker.width * 0.7f, 2f);
 			
-			if(swordFishDist < swordFishCombinedR)
+			if(markerFishDist < markerCombinedR)
 			{
 				_sectionMarker.hit = true;
 				SoundPlayer.instance.PlaySound("Bouy_Hit");
@@ -3245,17 +3245,17 @@ public class Field : FContainer, FSingleTouchableInterface {
 			
 			if(NMRandom.Int(100) < s)
 			{
-				float minX = Defines.SKY_HEIGHT;
-				float maxX = minX + Defines.SPACE_HEIGHT;
+				float minY = Defines.SKY_HEIGHT;
+				float maxY = minY + Defines.SPACE_HEIGHT;
 				
 				if(_fry.spaceTime <= 0){
-					maxX = minX + Defines.SPACE_HEIGHT * 0.4f;
+					maxY = minY + Defines.SPACE_HEIGHT * 0.4f;
 				}
 				else {
-					minX += Defines.OBSTACLE_SPACING * 2;	
+					minY += Defines.OBSTACLE_SPACING * 2;	
 				}
 			
-				AddBubble(x, NMRandom.Range(minX, maxX));
+				AddBubble(x, NMRandom.Range(minY, maxY));
 			}
 
 			if(!spawnedFish && NMRandom.Int(100) < squidChance[srSection] * _difficultyFactor)

@@ -184,10 +184,10 @@ public class FishMain : MonoBehaviour
 	private void TryInterstitial( string placement ) {
 		if(PlayerPrefs.GetInt("HasMadePurchase",0) < 1 && PlayerPrefs.GetInt("NrOfSessions",0) > 3)
 		{
-			double timeSinceAd = (System.DateTime.UtcNow - System.DateTime.MinValue).TotalSeconds;
+			double now = (System.DateTime.UtcNow - System.DateTime.MinValue).TotalSeconds;
 			double lastAdTime = System.Convert.ToDouble(PlayerPrefs.GetString("LastAdShownTime","0"));
 			Debug.Log("Last ad shown at " + lastAdTime);
-			if((timeSinceAd - lastAdTime) > 180)
+			if((now - lastAdTime) > 180)
 			{
 				Debug.Log("Attempting to display ad (" + placement + ")!");
 				if(Chartboost.CBBinding.hasCachedInterstitial( placement ))

@@ -178,11 +178,11 @@ public class LevelMarker : FContainer
 		
 		_headerLabel = new FLabel("Font", TextManager.GetInstance().GetText("GAME_OVER_LEVEL"));
 		
-		var q = _background.width - Defines.GUI_SPACING * 2f;
+		var maxWidth = _background.width - Defines.GUI_SPACING * 2f;
 		
-		if(_headerLabel.textRect.width > q)
+		if(_headerLabel.textRect.width > maxWidth)
 		{
-			_headerLabel.scale = q / _headerLabel.textRect.width;
+			_headerLabel.scale = maxWidth / _headerLabel.textRect.width;
 		}
 		
 		_spacer.AddChild(_headerLabel);

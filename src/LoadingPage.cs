@@ -18,19 +18,17 @@ public class LoadingPage : Page
 		this._destinationPage = destinationPage;
 		if (this._type == LoadingPageTypes.Startup)
 		{
-			FSprite fSprite = new FSprite(Futile.whiteElement);
-			fSprite.color = Color.black;
-			fSprite.width = Futile.screen.width;
-			fSprite.height = Futile.screen.height;
-			this.AddChild(fSprite);
-			FSpacer fSpacer = new FSpacer(FSpacerType.Horizontal, false);
-			fSpacer.spacing = Defines.GUI_SPACING * 4f;
-			FSprite fSprite2 = new FSprite("Loading_Logo_0");
-			fSpacer.AddChild(fSprite2);
-			FSprite fSprite3 = new FSprite("Loading_Logo_1");
-			fSpacer.AddChild(fSprite3);
-			fSpacer.UpdatePositions();
-			this.AddChild(fSpacer);
+			FSprite background = new FSprite(Futile.whiteElement);
+			background.color = Color.black;
+			background.width = Futile.screen.width;
+			background.height = Futile.screen.height;
+			this.AddChild(background);
+			FSpacer logos = new FSpacer(FSpacerType.Horizontal, false);
+			logos.spacing = Defines.GUI_SPACING * 4f;
+			logos.AddChild(new FSprite("Loading_Logo_0"));
+			logos.AddChild(new FSprite("Loading_Logo_1"));
+			logos.UpdatePositions();
+			this.AddChild(logos);
 		}
 	}
 	

@@ -21,10 +21,10 @@ public class ObjectPool<T>
     {
         if (_objectPool.Count > 0)
         {
-            var getIdx = _objectPool.GetLastObject();
-            _objectPool.Remove(getIdx);
-            _objects.Add(getIdx);
-            return getIdx;
+            var item = _objectPool.GetLastObject();
+            _objectPool.Remove(item);
+            _objects.Add(item);
+            return item;
         }
 
         var result = _objectGenerator();

@@ -624,13 +624,13 @@ public class PageGame : Page {
     }
 
     private int CalcEscapePrice() {
-        int exponent = 1;
+        int price = 1;
         if (Stats.instance.escapesUsedGame > 0) {
-            exponent = (int)Math.Pow(2, Stats.instance.escapesUsedGame);    
+            price = (int)Math.Pow(2, Stats.instance.escapesUsedGame);    
         }
-        exponent -= Defines.ESCAPE_DISCOUNT;         
-        exponent = Math.Max(1, exponent);
-        return exponent; 
+        price -= Defines.ESCAPE_DISCOUNT;         
+        price = Math.Max(1, price);
+        return price; 
     }
 
     private Coin AddCoin(float fieldX, float fieldY, float sourceX, float sourceY, float force, uint value) {
@@ -693,10 +693,10 @@ public class PageGame : Page {
     }
 
     private void UpdateSplats(float time) {
-        int angryFlies = _splats.objects.Count;
-        for (int i = angryFlies - 1; i >= 0; i--) {
+        int splatCount = _splats.objects.Count;
+        for (int i = splatCount - 1; i >= 0; i--) {
             Splat splat = _splats.objects[i];
-            if (angryFlies > 2 && i < angryFlies - 3 || _field.fry.state == FishStates.Eaten) {
+            if (splatCount > 2 && i < splatCount - 3 || _field.fry.state == FishStates.Eaten) {
                 splat.Update(time * 4);
             } else {
                 splat.Update(time);    
@@ -1052,7 +1052,7 @@ public class PageGame : Page {
     }
     
     private void ShowButtonEscape(int price) {
-        float a;
+        float buttonY;
         _buttonEscapeContainer = new FSpacer(FSpacerType.Horizontal);
         _buttonEscapeContainer.spacing = Defines.GUI_SPACING;
         _buttonEscape = new TimedButton(TextManager.GetInstance().GetText("GAME_BUTTON_ESCAPE"), "Button_Timed_Badge_Escape", "Pearl", price, Defines.ESCAPE_TIME);        
@@ -1076,14 +1076,14 @@ public class PageGame : Page {
         _buttonEscapeContainer.y = -Futile.screen.halfHeight - _buttonEscape.sprite.element.sourceSize.y;
         FishMain.stageGui.AddChild(_buttonEscapeContainer);
         
-        a = -Futile.screen.halfHeight + _buttonEscape.sprite.element.sourceSize.y * 0.5f + Defines.GUI_SPACING * 2;        
-        Go.to(_buttonEscapeContainer, 0.5f, new TweenConfig().setDelay(0.5f).floatProp("y", a, false).setEaseType(EaseType.BackOut));
+        buttonY = -Futile.screen.halfHeight + _buttonEscape.sprite.element.sourceSize.y * 0.5f + Defines.GUI_SPACING * 2;        
+        Go.to(_buttonEscapeContainer, 0.5f, new TweenConfig().setDelay(0.5f).floatProp("y", buttonY, false).setEaseType(EaseType.BackOut));
 
         _buttonSkip = new FButton("Empty");
         _buttonSkip.AddLabel("Font", TextManager.GetInstance().GetText("GAME_BUTTON_SKIP"), Defines.HEADER_TEXT_COLOR);
         _buttonSkip.hitRect = _buttonSkip.label.textRect;
         _buttonSkip.x = Futile.screen.halfWidth - _buttonSkip.hitRect.width * 0.5f - Defines.GUI_SPACING * 3;
-        _buttonSkip.y = a;
+        _buttonSkip.y = buttonY;
         _buttonSkip.label.scale = 0.7f;
         FishMain.stageGui.AddChild(_buttonSkip);
         _buttonSkip.SignalRelease += HandleSkipButtonRelease;

@@ -73,15 +73,15 @@ public class SettingsSub : FContainer
 		}
 		this._buttonSpacer.UpdatePositions();
 		this.AddChild(this._buttonSpacer);
-		FSprite fSprite = new FSprite("Google_Play_Controller");
-		fSprite.color = NMMath.GetColorFromHex(3679510u);
-		fSprite.alpha = 0.35f;
-		fSprite.anchorX = 1f;
+		FSprite controllerIcon = new FSprite("Google_Play_Controller");
+		controllerIcon.color = NMMath.GetColorFromHex(3679510u);
+		controllerIcon.alpha = 0.35f;
+		controllerIcon.anchorX = 1f;
 		if (this._buttonLeaderboards != null)
 		{
-			fSprite.x = this._buttonLeaderboards.x - this._buttonLeaderboards.sprite.width * 0.5f - Defines.GUI_SPACING * 2f;
+			controllerIcon.x = this._buttonLeaderboards.x - this._buttonLeaderboards.sprite.width * 0.5f - Defines.GUI_SPACING * 2f;
 		}
-		this._buttonSpacer.AddStaticChild(fSprite);
+		this._buttonSpacer.AddStaticChild(controllerIcon);
 		this.ListenForUpdate(new Futile.FutileUpdateDelegate(this.Update));
 	}
 	

@@ -112,9 +112,9 @@ public class SubPageShopChallenges : SubPageShop
 	{
 		if (dialog.dialogId.Equals("DialogChallengeSkip") && dialog.lastPressedButtonData.Equals("YES"))
 		{
-			DialogChallengeSkip dialogHasChallengeMarker = dialog as DialogChallengeSkip;
+			DialogChallengeSkip skipDialog = dialog as DialogChallengeSkip;
 			
-			int idx = dialogHasChallengeMarker.challengeIdx;
+			int idx = skipDialog.challengeIdx;
 
 			Challenge challenge = Challenges.instance.GetActiveChallenge(idx);
 			

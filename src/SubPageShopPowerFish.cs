@@ -56,7 +56,7 @@ public class SubPageShopPowerFish : SubPageShop
 		AddChild(itemBackground);
 
 		//--------
-		int items = 45;
+		int spacing = 45;
 
 		int selectedIndex = 0;
 		List<CarouselElement> list = new List<CarouselElement>();
@@ -75,7 +75,7 @@ public class SubPageShopPowerFish : SubPageShop
 				selectedIndex = i;
 		}
 
-		_fishCarousel = new Carousel(list, selectedIndex, items);
+		_fishCarousel = new Carousel(list, selectedIndex, spacing);
 		_fishCarousel.x = 0;
 		_fishCarousel.y = background1.y;
 
@@ -111,7 +111,7 @@ public class SubPageShopPowerFish : SubPageShop
 				selectedIndex = i;
 		}
 
-		_itemCarousel = new Carousel(list, selectedIndex, items);
+		_itemCarousel = new Carousel(list, selectedIndex, spacing);
 		_itemCarousel.x = 0;
 		_itemCarousel.y = background2.y;
 
@@ -147,7 +147,7 @@ public class SubPageShopPowerFish : SubPageShop
 				selectedIndex = i;
 		}
 
-		_hatsCarousel = new Carousel(list, selectedIndex, items);
+		_hatsCarousel = new Carousel(list, selectedIndex, spacing);
 		_hatsCarousel.x = 0;
 		_hatsCarousel.y = background3.y;
 
