@@ -891,7 +891,7 @@ public class PageGame : Page {
             int max = min + 100;
             Score score = ScoresAndAchievementsManager.instance.GetScoreInRange(Leaderboards.Best_Distance, min, max);
             if (score != null) {
-                if (score.scope == ScoresAndAchievementsManager.Scope.Friends) {
+                if (score.scope == LeaderboardPlayerScopes.Friends) {
                     _progressBar.AddMarker(ProgressMarkerTypes.Score, score.score * Defines.METER, score.alias + ", #" + score.rank + " " + TextManager.GetInstance().GetText("FRIENDS"), score.playerId);
                 } else {
                     // Bias it so that it shows up every 200 ahead of the player

@@ -4,12 +4,6 @@ using System.Collections.Generic;
 // Google Play game services: sign-in, scores and achievements
 public class ScoresAndAchievementsManager
 {
-	// LeaderboardPlayerScopes under the name PageGame uses: C# has no nested type alias, so its value is named here
-	public static class Scope
-	{
-		public const LeaderboardPlayerScopes Friends = LeaderboardPlayerScopes.Friends;
-	}
-
 	private static ScoresAndAchievementsManager _instance;
 
 	private ScoreLoadStates _scoreLoadState = ScoreLoadStates.None;
